@@ -30,6 +30,16 @@ namespace Common.FileSystemUtilities.Tests
         }
 
         [Fact]
+        public void MakeShortPathGivesExistingPathAndEmptyForMissing()
+        {
+            string folder = Path.Combine(root, "with space");
+            Directory.CreateDirectory(folder);
+
+            Assert.Equal(folder, FileSystem.MakeShortPath(folder));
+            Assert.Equal("", FileSystem.MakeShortPath(Path.Combine(root, "missing")));
+        }
+
+        [Fact]
         public void SetFileAttributesRecursiveReachesNestedFiles()
         {
             string nested = WriteFile("a/b/nested.txt", "x");
