@@ -119,5 +119,19 @@ namespace Common.FileSystemUtilities.Tests
             Assert.Throws<ArgumentException>(() => FileSystem.MakePathRelative("/srv", ""));
             Assert.Throws<ArgumentException>(() => FileSystem.MakePathRelative("srv/a", "opt/b"));
         }
+
+        [Fact]
+        public void ResolvePathResolvesParentParts()
+        {
+            Assert.Equal("/srv/app/data/x.txt", FileSystem.ResolvePath("/srv/app/bin/../data/x.txt"));
+            Assert.Equal("/srv/app/bin/x.txt", FileSystem.ResolvePath("/srv/app/bin/x.txt"));
+        }
+
+        [Fact]
+        public void ResolvePathAgainstRootSkipsDotPartsAndKeepsRootedPaths()
+        {
+            Assert.Equal("/srv/lib/y.dll", FileSystem.ResolvePath("/srv/app/conf.ini", "../lib/./y.dll"));
+            Assert.Equal("/opt/z.dll", FileSystem.ResolvePath("/srv/app/conf.ini", "/opt/z.dll"));
+        }
     }
 }

@@ -262,7 +262,7 @@ namespace Common.FileSystemUtilities
                 }
                 else
                 {
-                    path += @"\";
+                    path += Path.DirectorySeparatorChar;
                 }
 
                 path += d;
