@@ -125,6 +125,7 @@ namespace Common.FileSystemUtilities.Tests
         {
             Assert.Equal("/srv/app/data/x.txt", FileSystem.ResolvePath("/srv/app/bin/../data/x.txt"));
             Assert.Equal("/srv/app/bin/x.txt", FileSystem.ResolvePath("/srv/app/bin/x.txt"));
+            Assert.Equal("/tmp/x.txt", FileSystem.ResolvePath("/../tmp/x.txt"));
         }
 
         [Fact]

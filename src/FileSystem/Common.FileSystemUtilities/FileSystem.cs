@@ -227,7 +227,7 @@ namespace Common.FileSystemUtilities
 
             string dir = Path.GetDirectoryName(root);
 
-            if (dir.Length == 0)
+            if (string.IsNullOrEmpty(dir))
             {
                 dir = Path.GetPathRoot(root);
             }
